@@ -9,7 +9,7 @@ namespace BepInEx
 {
     public class BepInPlugin(string GUID, string Name, string Version) : Attribute
     {
-        public string GUID = GUID, Name = Name;
+        public string GUID = GUID, Name = Name, Version = Version;
     }
     public class BaseUnityPlugin : UnityEngine.MonoBehaviour
     {

@@ -5,7 +5,7 @@ using UnityEngine;
 public class ZDO
 {
     private Vector3 position;
-    private readonly Dictionary<string, string> strings = new Dictionary<string, string>();
+    private readonly Dictionary<string, string> strings = new();
     public Vector3 GetPosition() => position;
     public void SetPosition(Vector3 pos) => position = pos;
     public string GetString(string name, string defaultValue) => strings.TryGetValue(name, out var value) ? value : defaultValue;
@@ -14,7 +14,7 @@ public class ZDO
 public class ZNet : MonoBehaviour
 {
     public static ZNet instance;
-    private readonly List<ZDO> players = new List<ZDO>();
+    private readonly List<ZDO> players = new();
     public List<ZDO> GetAllCharacterZDOS() => players;
 }
 public class RandomEvent
