@@ -1,4 +1,4 @@
-// The start: plays the host (engine, mod loader, game). Each argument is a player; a name ending in '*' walks.
+// The start: plays the host; each argument is a player.
 using UnityEngine;
 var plugin = new NoAFKEvents.NoAFKEvents();
 plugin.SendMessage("Awake");

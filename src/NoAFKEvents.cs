@@ -70,6 +70,8 @@ namespace NoAFKEvents
             if (timer < .1) { return; }
             if (ZNet.instance == null) { return; }
             timer = 0;
+            // Forget players who left; a respawn is a new ZDO.
+            foreach (var zdo in playerInfo.Keys.Except(ZNet.instance.GetAllCharacterZDOS()).ToList()) { playerInfo.Remove(zdo); afkPlayers.Remove(zdo); }
             foreach (var zdo in ZNet.instance.GetAllCharacterZDOS())
             {
                 if (!playerInfo.ContainsKey(zdo))

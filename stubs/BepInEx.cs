@@ -39,7 +39,6 @@ namespace BepInEx.Configuration
     }
     public class ConfigFile(string path)
     {
-        // Reads "key = value" from the file, else writes the key there with its default.
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
         {
             foreach (var line in File.Exists(path) ? File.ReadAllLines(path) : [])

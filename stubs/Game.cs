@@ -27,7 +27,7 @@ public class RandEventSystem : MonoBehaviour
     {
         public Vector3 position;
     }
-    // The game's own rules are not rebuilt: every event passes, the plugin's postfix decides.
+    // Every event passes; the plugin's postfix decides.
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static bool CheckBase(RandomEvent ev, PlayerEventData player) => true;
 }

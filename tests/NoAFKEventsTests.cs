@@ -5,7 +5,6 @@ using HarmonyLib;
 using UnityEngine;
 using Xunit;
 using Plugin = NoAFKEvents.NoAFKEvents;
-// One class, as the tests share static state.
 public class NoAFKEventsTests : IDisposable
 {
     private const string ConfigPath = "BepInEx/config/PluginMaker.NoAFKEvents.cfg";
@@ -78,6 +77,9 @@ public class NoAFKEventsTests : IDisposable
         Assert.False(CheckBase(player.GetPosition()));
         Assert.Equal(1, Lines("prevented random event (raid)"));
         Assert.True(CheckBase(new Vector3(10, 0, 0)));
+        ZNet.instance.GetAllCharacterZDOS().Clear();
+        Run(1);
+        Assert.True(CheckBase(player.GetPosition()));
     }
     [Fact]
     public void NewGameForgetsTrackedPlayers()
