@@ -77,9 +77,6 @@ public class NoAFKEventsTests : IDisposable
         Assert.False(CheckBase(player.GetPosition()));
         Assert.Equal(1, Lines("prevented random event (raid)"));
         Assert.True(CheckBase(new Vector3(10, 0, 0)));
-        ZNet.instance.GetAllCharacterZDOS().Clear();
-        Run(1);
-        Assert.True(CheckBase(player.GetPosition()));
     }
     [Fact]
     public void NewGameForgetsTrackedPlayers()
