@@ -1,4 +1,4 @@
-// The start: plays the host; each argument is a player.
+// The start: plays the host. Each argument is a player; a name ending in '*' walks.
 using UnityEngine;
 var plugin = new NoAFKEvents.NoAFKEvents();
 plugin.SendMessage("Awake");

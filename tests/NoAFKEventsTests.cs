@@ -5,6 +5,7 @@ using HarmonyLib;
 using UnityEngine;
 using Xunit;
 using Plugin = NoAFKEvents.NoAFKEvents;
+// One class, as the tests share static state.
 public class NoAFKEventsTests : IDisposable
 {
     private const string ConfigPath = "BepInEx/config/PluginMaker.NoAFKEvents.cfg";
